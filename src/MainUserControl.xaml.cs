@@ -1053,6 +1053,7 @@ namespace MedievalSpaceWarrior
             {
                 this.szActionDescription += "You remove the " + this.ob[42].name + " from the " + this.ob[38].name + ",\nthough I can't imagine why." + "\n";
                 this.ob[38].room = 0;
+                this.ob[39].room = 0;	/* Remove the 'Wearing...' */
                 this.ob[42].room = 18 /*IN_INVENTORY*/;
                 this.ob[32].room = 18 /*IN_INVENTORY*/;
             }
@@ -1401,25 +1402,34 @@ namespace MedievalSpaceWarrior
                 }
 
 
-                /* SAVING ROOM NUMBERS OF OBJECTS */
-                for (int loop = 0; loop < ob.Length; loop++)
-                    write_fd.WriteLine(this.ob[loop].room);
+                try
+                {
+                    /* SAVING ROOM NUMBERS OF OBJECTS */
+                    for (int loop = 0; loop < ob.Length; loop++)
+                        write_fd.WriteLine(this.ob[loop].room);
 
-                // These are the only exits changed during play (by the portal and hatch puzzles),
-                // so they are the only ones saved.
-                write_fd.WriteLine (this.p[8].exit[2]);	/* east end of hallway: east exit */
-                write_fd.WriteLine (this.p[7].exit[0]);	/* reception station: north exit */
-                write_fd.WriteLine (this.p[8].exit[5]);	/* east end of hallway: down exit */
+                    // These are the only exits changed during play (by the portal and hatch puzzles),
+                    // so they are the only ones saved.
+                    write_fd.WriteLine (this.p[8].exit[2]);	/* east end of hallway: east exit */
+                    write_fd.WriteLine (this.p[7].exit[0]);	/* reception station: north exit */
+                    write_fd.WriteLine (this.p[8].exit[5]);	/* east end of hallway: down exit */
 
-                write_fd.WriteLine (this.cp);		/* current room */
+                    write_fd.WriteLine (this.cp);		/* current room */
 
-                write_fd.WriteLine (this.dark);		/* Dark condition */
-                write_fd.WriteLine (this.maintenance);		/* Maintenance mode */
-                write_fd.WriteLine (this.turnsRemaining);		/* Turns until alien fleet arrives */
+                    write_fd.WriteLine (this.dark);		/* Dark condition */
+                    write_fd.WriteLine (this.maintenance);		/* Maintenance mode */
+                    write_fd.WriteLine (this.turnsRemaining);		/* Turns until alien fleet arrives */
 
-                write_fd.WriteLine ((int)this.previousNote);		/* Previously sung note */
-                write_fd.Flush();
-                write_fd.Close();
+                    write_fd.WriteLine ((int)this.previousNote);		/* Previously sung note */
+                    write_fd.Flush();
+                    write_fd.Close();
+                }
+                catch (Exception ex)
+                {
+                    this.szActionDescription += "Error writing file \"" + filename + "\":\n" + ex.Message + "\n";
+                    // Closing flushes again and can fail the same way, but it still releases the file.
+                    try { write_fd.Close(); } catch (System.IO.IOException) { }
+                }
             }
         }
 
@@ -1498,6 +1508,7 @@ namespace MedievalSpaceWarrior
                 }
                 catch (Exception ex)
                 {
+                    read_fd.Close();
                     this.szActionDescription += "Error reading \"" + filename + "\":\n" + ex.Message + "\n";
                     // A file that cannot be read may have left the game state half overwritten, so
                     // the game is ended.
